@@ -1,0 +1,19 @@
+using System.Windows.Controls;
+using MahApps.Metro.Controls;
+
+namespace CapPerformer.ViewModels.Main
+{
+    public partial class MainView : UserControl
+    {
+        private static bool isFirstTimeOpen = true;
+
+        public MainView()
+        {
+            InitializeComponent();
+            if (isFirstTimeOpen)
+            {
+                HamburgerMenuControl.IsPaneOpen = true;
+            }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using MahApps.Metro.Controls;
+
+#pragma warning disable 1591
+
+namespace CapPerformer.ViewModels.About
+{
+    public partial class AboutView
+    {
+        public AboutView()
+        {
+            InitializeComponent();
+        }
+    }
+}

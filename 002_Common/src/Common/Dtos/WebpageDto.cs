@@ -1,0 +1,9 @@
+namespace Common.Dtos
+{
+    public class WebpageDto
+    {
+        public string Content { get; set; }
+        public string Name { get; set; }
+        public string Url { get; set; }
+    }
+}

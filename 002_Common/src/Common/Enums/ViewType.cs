@@ -1,0 +1,12 @@
+namespace Common.Enums
+{
+    public enum ViewType
+    {
+        Tiles,
+        Images,
+        Link,
+        ImagesInsideParent,
+        List,
+        None
+    }
+}
