@@ -3,7 +3,7 @@ using System.Windows.Media;
 
 namespace CapPerformer.Other
 {
-    class CustomVisualTreeHelper
+    static class CustomVisualTreeHelper
     {
         public static T GetVisualChild<T>(Visual parent) where T : Visual
         {
@@ -21,7 +21,7 @@ namespace CapPerformer.Other
             return child;
         }
 
-        public static T GetVisualChild<T>(DependencyObject parent) where T : DependencyObject
+        public static T GetVisualChild<T>(this DependencyObject parent) where T : DependencyObject
         {
             T child = default;
             var numberOfChildren = VisualTreeHelper.GetChildrenCount(parent);

@@ -15,4 +15,17 @@ namespace CapPerformer.Other
 
         public override string PropertyName { get; }
     }
+
+    public class SelectedCatalogChangedEventArgs : System.EventArgs
+    {
+        public SelectedCatalogChangedEventArgs(int indexOfChanged, object newValue)
+        {
+            IndexOfChanged = indexOfChanged;
+            NewValue = newValue;
+        }
+
+        public int IndexOfChanged { get; }
+
+        public object NewValue { get; }
+    }
 }

@@ -42,10 +42,10 @@ namespace CapPerformer.ViewModels
 
         public ConnectWithWebsiteViewModel()
         {
-            WebsiteAddress = Settings.Default.connect_website_website_address;
-            WebsiteUsername = Settings.Default.connect_website_login;
-            WebsitePassword = Settings.Default.connect_website_password;
-            var apiVersion = Settings.Default.connect_website_api_version;
+            WebsiteAddress = Properties.Settings.Default.connect_website_website_address;
+            WebsiteUsername = Properties.Settings.Default.connect_website_login;
+            WebsitePassword = Properties.Settings.Default.connect_website_password;
+            var apiVersion = Properties.Settings.Default.connect_website_api_version;
 
             _connectWithWebsiteService = new ConnectWithWebsiteService(apiVersion, WebsiteAddress);
             _computerStorageService = new ComputerStorageService();
@@ -212,8 +212,8 @@ namespace CapPerformer.ViewModels
         private string FormatCapInformation(CollectionCapDto cap)
         {
             return $"{cap.Path + "\\" + cap.FileName,-100}" +
-                   $"{(cap.Attribute == CapAttribute.Cork ? Resources.Cork : string.Empty),-12}" +
-                   $"{(cap.Attribute == CapAttribute.Unbottled ? Resources.Unbottled : string.Empty),-30}" +
+                   $"{(cap.Attribute == CapAttribute.IsCork ? Resources.Cork : string.Empty),-12}" +
+                   $"{(cap.Attribute == CapAttribute.IsUnbottled ? Resources.Unbottled : string.Empty),-30}" +
                    $"{cap.Comment,-12}";
         }
 

@@ -32,6 +32,8 @@ using Microsoft.Win32;
 
 namespace CapPerformer.ViewModels.Main
 {
+    using Settings = CapPerformer.Properties.Settings;
+
     public class MainViewModel : BaseViewModel
     {
         private bool _isInitialized;
@@ -878,6 +880,8 @@ namespace CapPerformer.ViewModels.Main
                 CurrentLevel = 0;
 
                 CurrentLevel = level;
+                CatalogsInRightList.Clear();
+                LevelsCatalogs[level]?.ToList().ForEach(CatalogsInRightList.Add);
 
                 var loadImagesTask = LoadCatalogsImages();
 

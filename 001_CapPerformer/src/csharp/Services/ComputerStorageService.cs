@@ -114,9 +114,9 @@ namespace CapPerformer.Services
                     CollectionMenuEntryId = catalogModel.Id
                 };
 
-                cap.Attribute |= fileCap.IsCork ? CapAttribute.IsCorkOrRubber : 0;
+                cap.Attribute |= fileCap.IsCork ? CapAttribute.IsCork : 0;
                 cap.Attribute |= fileCap.IsUnbottled ? CapAttribute.IsUnbottled : 0;
-                cap.Attribute |= fileCap.IsLargerThanNormal ? CapAttribute.IsWide : 0;
+                cap.Attribute |= fileCap.IsLargerThanNormal ? CapAttribute.IsLargerThanNormal : 0;
 
                 listCaps.Add(cap);
             }

@@ -21,7 +21,7 @@ namespace Common.Utils
             return ValidDirectoryName.IsMatch(name);
         }
 
-        public static bool ValidateFileName(string name)
+        public static bool ValidateFileName(this string name)
         {
             return ValidFileName.IsMatch(name);
         }

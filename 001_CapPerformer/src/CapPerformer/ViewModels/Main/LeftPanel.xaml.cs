@@ -114,6 +114,11 @@ namespace CapPerformer.ViewModels.Main
             }
         }
 
+        private void ImgListFolderSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MainViewModel.FolderListSelectionChangedCommand.Execute(((ListView)sender).SelectedItem);
+        }
+
         private void ImgListFolderPreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             if ((ImageDetailsModel) ((ListView) sender).SelectedItem != null)

@@ -15,5 +15,10 @@ namespace CapPerformer.ViewModels.Main
                 HamburgerMenuControl.IsPaneOpen = true;
             }
         }
+
+        private void LevelsCatalogsSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ((MainViewModel)DataContext).LevelsCatalogsSelectionChangedCommand.Execute(((ListBox)sender).SelectedItem);
+        }
     }
 }

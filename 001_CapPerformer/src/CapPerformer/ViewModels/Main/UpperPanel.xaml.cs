@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace CapPerformer.ViewModels.Main
@@ -10,6 +11,18 @@ namespace CapPerformer.ViewModels.Main
         public UpperPanel()
         {
             InitializeComponent();
+        }
+
+        private MainViewModel MainViewModel => DataContext as MainViewModel;
+
+        private void SelectedCatalogForNewCapSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            MainViewModel.SelectedCatalogForNewCapSelectionChangedCommand.Execute(((ComboBox)sender).SelectedItem);
+        }
+
+        private void NameOfNewCapGotFocus(object sender, RoutedEventArgs e)
+        {
+            MainViewModel.NewNameOfCapOnFocusCommand.Execute(null);
         }
     }
 }

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using CapPerformer.Other;
 using CapPerformer.Properties;
-using CapPerformer.Utils;
 using CapPerformer.ViewModels.Common;
 using CapPerformer.Views;
 using GalaSoft.MvvmLight.CommandWpf;
@@ -13,6 +12,8 @@ using Common.Utils;
 
 namespace CapPerformer.ViewModels.NewCatalog
 {
+    using Settings = CapPerformer.Properties.Settings;
+
     public class NewCatalogViewModel : BaseViewModel
     {
         #region Fields

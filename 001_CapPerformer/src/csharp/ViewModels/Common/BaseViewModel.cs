@@ -9,6 +9,8 @@ using CapPerformer.Other;
 
 namespace CapPerformer.ViewModels.Common
 {
+    using Settings = CapPerformer.Properties.Settings;
+
     public abstract class BaseViewModel : ViewModelBase
     {
         private BottomStatusInformation _statusInfoViewModel;
