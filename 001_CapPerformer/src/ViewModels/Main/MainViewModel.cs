@@ -687,7 +687,7 @@ namespace CapPerformer.ViewModels.Main
             string extensions = Settings.Default.available_extensions_save;
             var extensionsList = extensions.Split('|').ToList();
             string defaultExtension = extensionsList.First(x => x.Contains(_settingsProvider.DefaultScanExtension));
-            int defaultExtensionIdx = extensionsList.IndexOf(defaultExtension) + 1;
+            int defaultExtensionIdx = extensionsList.IndexOf(defaultExtension) / 2 + 1;
             var dlg = new OpenFileDialog
             {
                 Filter = extensions,
@@ -755,6 +755,7 @@ namespace CapPerformer.ViewModels.Main
             {
                 ScanWithMarkedCaps.Draw(circle, new Bgr(System.Drawing.Color.Red), 2);
             }
+            RaisePropertyChanged(nameof(ScanWithMarkedCapsAsImageSource));
 
             int n = houghCircles.Length;
             do
@@ -772,6 +773,7 @@ namespace CapPerformer.ViewModels.Main
             } while (n > 1);
 
             CropImage(0);
+            RaisePropertyChanged(() => ImageCounterText);
         }
 
         private void SaveFileWithCap()
