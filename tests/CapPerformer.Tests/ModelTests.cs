@@ -35,7 +35,7 @@ namespace CapPerformer.Tests
         [Fact]
         public void CapChange_ReachesItsCatalog_UntilTheCapLeavesIt()
         {
-            var cap = new ImageModel("zywiec.jpg", "0123") ;
+            var cap = new ImageModel("zywiec.jpg", "0123");
             var catalog = new CatalogModel { CapsInFolder = new ObservableCollection<ImageModel> { cap } };
             var raised = Listen(catalog);
 
