@@ -128,7 +128,8 @@ namespace CollectorWebsite
                 case "Collection/DeleteCap":
                     var deleted = JsonConvert.DeserializeObject<CollectionCapDto>(body);
                     deleted.Path = CapPathHelper.UnifyPath(deleted.Path);
-                    Reply(context, 200, _caps.RemoveAll(x => SameCap(x, deleted)) > 0 ? "Deleted" : "Not found");
+                    Reply(context, 200, _caps.RemoveAll(x => x.CheckSum == deleted.CheckSum && x.Path == deleted.Path
+                        && x.FileName == deleted.FileName) > 0 ? "Deleted" : "Not found");
                     break;
                 case "Collection/UpdateCatalogs":
                     Catalogs = JsonConvert.DeserializeObject<CollectionMenuEntryDto>(body);

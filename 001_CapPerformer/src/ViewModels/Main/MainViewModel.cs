@@ -772,6 +772,9 @@ namespace CapPerformer.ViewModels.Main
                 n--;
             } while (n > 1);
 
+            houghCirclesIterator = 0;
+            upDownMovement = leftRightMovement = 0;
+            rotateAngle = 0;
             CropImage(0);
             RaisePropertyChanged(() => ImageCounterText);
         }

@@ -116,7 +116,7 @@ namespace CapPerformer.ViewModels.Main
 
         private void ImgListFolderSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            MainViewModel.FolderListSelectionChangedCommand.Execute(((ListView)sender).SelectedItem);
+            MainViewModel?.FolderListSelectionChangedCommand.Execute(((ListView)sender).SelectedItem);
         }
 
         private void ImgListFolderPreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)

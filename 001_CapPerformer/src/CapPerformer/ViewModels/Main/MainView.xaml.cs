@@ -18,7 +18,7 @@ namespace CapPerformer.ViewModels.Main
 
         private void LevelsCatalogsSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            ((MainViewModel)DataContext).LevelsCatalogsSelectionChangedCommand.Execute(((ListBox)sender).SelectedItem);
+            (DataContext as MainViewModel)?.LevelsCatalogsSelectionChangedCommand.Execute(((ListBox)sender).SelectedItem);
         }
     }
 }

@@ -17,12 +17,12 @@ namespace CapPerformer.ViewModels.Main
 
         private void SelectedCatalogForNewCapSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            MainViewModel.SelectedCatalogForNewCapSelectionChangedCommand.Execute(((ComboBox)sender).SelectedItem);
+            MainViewModel?.SelectedCatalogForNewCapSelectionChangedCommand.Execute(((ComboBox)sender).SelectedItem);
         }
 
         private void NameOfNewCapGotFocus(object sender, RoutedEventArgs e)
         {
-            MainViewModel.NewNameOfCapOnFocusCommand.Execute(null);
+            MainViewModel?.NewNameOfCapOnFocusCommand.Execute(null);
         }
     }
 }
