@@ -12,6 +12,7 @@ using Common.Dtos;
 using Common.Enums;
 using Common.Utils;
 using System.Text;
+using System.Security.Cryptography;
 
 namespace CapPerformer.ViewModels
 {
@@ -44,7 +45,7 @@ namespace CapPerformer.ViewModels
         {
             WebsiteAddress = Properties.Settings.Default.connect_website_website_address;
             WebsiteUsername = Properties.Settings.Default.connect_website_login;
-            WebsitePassword = Properties.Settings.Default.connect_website_password;
+            WebsitePassword = UnprotectPassword(Properties.Settings.Default.connect_website_password);
             var apiVersion = Properties.Settings.Default.connect_website_api_version;
 
             _connectWithWebsiteService = new ConnectWithWebsiteService(apiVersion, WebsiteAddress);
@@ -103,7 +104,8 @@ namespace CapPerformer.ViewModels
             set
             {
                 if (!Set(ref _websitePassword, value.Trim(' '))) return;
-                Properties.Settings.Default.connect_website_password = value;
+                Properties.Settings.Default.connect_website_password =
+                    Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(value), null, DataProtectionScope.CurrentUser));
                 Properties.Settings.Default.Save();
                 RefreshCommands();
             }
@@ -124,6 +126,18 @@ namespace CapPerformer.ViewModels
         #endregion
 
         #region Private Methods
+
+        private static string UnprotectPassword(string password)
+        {
+            try
+            {
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(password), null, DataProtectionScope.CurrentUser));
+            }
+            catch (Exception ex) when (ex is FormatException || ex is CryptographicException)
+            {
+                return password; // empty, or saved before it was encrypted
+            }
+        }
 
         private void AppendResponseMessage(string value)
         {
@@ -212,8 +226,8 @@ namespace CapPerformer.ViewModels
         private string FormatCapInformation(CollectionCapDto cap)
         {
             return $"{cap.Path + "\\" + cap.FileName,-100}" +
-                   $"{(cap.Attribute == CapAttribute.IsCork ? Resources.Cork : string.Empty),-12}" +
-                   $"{(cap.Attribute == CapAttribute.IsUnbottled ? Resources.Unbottled : string.Empty),-30}" +
+                   $"{(cap.Attribute.HasFlag(CapAttribute.IsCork) ? Resources.Cork : string.Empty),-12}" +
+                   $"{(cap.Attribute.HasFlag(CapAttribute.IsUnbottled) ? Resources.Unbottled : string.Empty),-30}" +
                    $"{cap.Comment,-12}";
         }
 

@@ -508,12 +508,12 @@ namespace CapPerformer.ViewModels.Main
                         Extension = Path.GetExtension(file),
                         IsEditing = false,
                         IsSelected = false,
-                        ImageModel = SelectedCatalogs[CurrentLevel].CapsInFolder.Single(x => x.Name == Path.GetFileName(file))
+                        ImageModel = SelectedCatalogs[CurrentLevel].CapsInFolder.SingleOrDefault(x => x.Name == Path.GetFileName(file))
                     };
                     if (idm.ImageModel == null)
                     {
-                        AddToViewListWithImages(idm.Path);
-                        return;
+                        Application.Current.Dispatcher.Invoke(new Action(() => AddToViewListWithImages(idm.Path)));
+                        continue;
                     }
                     else
                     {
@@ -919,8 +919,11 @@ namespace CapPerformer.ViewModels.Main
             catalog.ListType = listType;
 
             int level = catalog.DirRelativePath.Split('\\').Length;
-            LevelsCatalogs[level].Add(catalog);
-            LevelsCatalogs[level].Sort();
+            if (level < LevelsCatalogs.Count)
+            {
+                LevelsCatalogs[level].Add(catalog);
+                LevelsCatalogs[level].Sort();
+            }
             CatalogsInRightList.Sort();
 
             SelectedCatalogs[CurrentLevel] = catalog;

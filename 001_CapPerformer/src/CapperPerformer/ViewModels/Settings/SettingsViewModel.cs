@@ -293,7 +293,8 @@ namespace CapPerformer.ViewModels.Settings
             {
                 LastSelected = SelectedCatalogs[index];
                 LastSelected.PropertyChanged += CatalogModelPropertyChanged;
-                RefreshLevel(index + 1);
+                if (index + 1 < LevelsCatalogs.Count) // a catalog on the last level has no next level to show
+                    RefreshLevel(index + 1);
             }
         }
     }

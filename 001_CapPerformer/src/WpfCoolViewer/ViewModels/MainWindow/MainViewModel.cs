@@ -394,7 +394,7 @@ namespace CapPerformer.ViewModels.MainWindow
 
                         if (imageModel.ImageModel == null)
                         {
-                            AddToViewListWithImages(imageModel.Path);
+                            System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => AddToViewListWithImages(imageModel.Path)));
                             return;
                         }
 
@@ -674,6 +674,7 @@ namespace CapPerformer.ViewModels.MainWindow
 
             houghCircles = CvInvoke.HoughCircles(blur, HoughType.Gradient, 1.5, Settings.Default.radius_of_captured_image * 1.7, 100, 100,
                 Settings.Default.radius_of_captured_image / 2, (int)(Settings.Default.radius_of_captured_image * 1.5));
+            houghCirclesIterator = 0;
 
             imgResultBgr = imgOriginal.ToImage<Bgr, byte>();
             imgToSave = new Image<Bgr, byte>(imgOriginal.Width + 800, imgOriginal.Height + 800);
@@ -860,8 +861,11 @@ namespace CapPerformer.ViewModels.MainWindow
             newCatalog.ListType = listType;
 
             var currLevel = newCatalog.DirRelativePath.Split('\\').Length;
-            LevelsCatalogs[currLevel].Add(newCatalog);
-            LevelsCatalogs[currLevel].Sort();
+            if (currLevel < LevelsCatalogs.Count)
+            {
+                LevelsCatalogs[currLevel].Add(newCatalog);
+                LevelsCatalogs[currLevel].Sort();
+            }
 
             CatalogsInRightList.Sort();
 
