@@ -40,9 +40,8 @@ namespace CapPerformer.ViewModels.Main
             {
                 Dispatcher.BeginInvoke(new ThreadStart(delegate
                 {
-                    TextBox box = (TextBox) textBox;
-                    box.Focus();
-                    box.SelectionStart = box.Text.Length;
+                    textBox.Focus();
+                    textBox.SelectionStart = textBox.Text.Length;
                 }));
             }
 
@@ -90,7 +89,7 @@ namespace CapPerformer.ViewModels.Main
                         img.Path = Path.GetDirectoryName(img.Path) + "\\" + img.FileName;
                         MainViewModel.RenameCap(fromWithoutExtenstion + img.Extension, img.FileName);
                         textBox.MoveFocus(new TraversalRequest(FocusNavigationDirection.Previous));
-                        ((MainViewModel) DataContext).StatusInfoViewModel.SetNewMessage(CapPerformer.Properties.Resources.FileNameChanged,
+                        MainViewModel.StatusInfoViewModel.SetNewMessage(CapPerformer.Properties.Resources.FileNameChanged,
                             new StatusLevelOk(), 5000);
                     }
                     else
@@ -102,7 +101,7 @@ namespace CapPerformer.ViewModels.Main
                 catch (Exception) // If failed on renaming
                 {
                     e.Handled = true;
-                    ((MainViewModel) DataContext).StatusInfoViewModel.SetNewMessage(CapPerformer.Properties.Resources.FileNameNotChanged,
+                    MainViewModel.StatusInfoViewModel.SetNewMessage(CapPerformer.Properties.Resources.FileNameNotChanged,
                         new StatusLevelError(), 5000);
                 }
             }
@@ -121,7 +120,7 @@ namespace CapPerformer.ViewModels.Main
 
         private void ImgListFolderPreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if ((ImageDetailsModel) ((ListView) sender).SelectedItem != null)
+            if (((ListView) sender).SelectedItem != null)
                 MainViewModel.NameOfNewCap = ((ImageDetailsModel) ((ListView) sender).SelectedItem).FileNameWithoutExtension;
         }
     }

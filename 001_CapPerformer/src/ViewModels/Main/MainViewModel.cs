@@ -465,7 +465,7 @@ namespace CapPerformer.ViewModels.Main
                 string openedCatalog = Path.Combine(userMainCatalogDirPath, SelectedCatalogs[CurrentLevel].DirRelativePath);
                 var supportedExtensions = Settings.Default.available_extensions.Split(',').ToList();
                 var imageFiles = Directory
-                    .GetFiles((string)openedCatalog).Where(x => supportedExtensions.Contains(Path.GetExtension(x).TrimStart('.').ToLower()))
+                    .GetFiles(openedCatalog).Where(x => supportedExtensions.Contains(Path.GetExtension(x).TrimStart('.').ToLower()))
                     .ToList();
 
                 if (imageFiles.Any())
@@ -876,7 +876,7 @@ namespace CapPerformer.ViewModels.Main
                     Directory.GetDirectories(userMainCatalogDirPath).ToList().ForEach(x =>
                     {
                         var model = new DirectoryInfo(x).LoadCatalogModel();
-                        string jsonPath = Path.Combine((string)x, Settings.Default.name_of_meta_file_in_every_catalog);
+                        string jsonPath = Path.Combine(x, Settings.Default.name_of_meta_file_in_every_catalog);
                         ExtensionMethods.Deserialize(ref model, jsonPath);
                         coll.Add(model);
                     });

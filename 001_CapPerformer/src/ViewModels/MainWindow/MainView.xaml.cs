@@ -51,11 +51,11 @@ namespace CapPerformer.ViewModels.MainWindow
 			imageDetailsModel.BackupFileNameWithoutExtension = imageDetailsModel.FileNameWithoutExtension;
 
 			DependencyObject parent = VisualTreeHelper.GetParent(textBlock);
-			DependencyObject child = CustomVisualTreeHelper.GetVisualChild<System.Windows.Controls.TextBox>(parent);
+			var child = CustomVisualTreeHelper.GetVisualChild<System.Windows.Controls.TextBox>(parent);
 
 			if (child != null)
 			{
-				Dispatcher.BeginInvoke(new ThreadStart(delegate { ((System.Windows.Controls.TextBox)child).Focus(); }));
+				Dispatcher.BeginInvoke(new ThreadStart(delegate { child.Focus(); }));
 			}
 
 			Mouse.Capture(this, CaptureMode.SubTree);
@@ -89,7 +89,7 @@ namespace CapPerformer.ViewModels.MainWindow
 						MainViewModel.RenameCap($"{ oldFileNameWithoutExtension }{ imageDetailsModel.Extension }", imageDetailsModel.FileName);
 
 						textBox.MoveFocus(new TraversalRequest(FocusNavigationDirection.Previous));
-						((MainViewModel)DataContext).StatusInfoViewModel.SetNewMessage(Properties.Resources.FileNameChanged, new StatusLevelOk(), 5000);
+						MainViewModel.StatusInfoViewModel.SetNewMessage(Properties.Resources.FileNameChanged, new StatusLevelOk(), 5000);
 					}
 					else
 					{
@@ -100,7 +100,7 @@ namespace CapPerformer.ViewModels.MainWindow
 				catch (Exception)
 				{
 					e.Handled = true;
-					((MainViewModel)DataContext).StatusInfoViewModel.SetNewMessage(Properties.Resources.FileNameNotChanged, new StatusLevelError(), 5000);
+					MainViewModel.StatusInfoViewModel.SetNewMessage(Properties.Resources.FileNameNotChanged, new StatusLevelError(), 5000);
 				}
 			}
 			else if (e.Key == Key.Escape)
