@@ -164,41 +164,41 @@ namespace CapPerformer.ViewModels.Main
 
             MoveCroppedCapLeftCommand = new RelayCommand(() =>
                 {
-                    leftRightMovement += 2;
+                    leftRightMovement += Drop;
                     CropImage(0);
                 }, () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
 
             MoveCroppedCapRightCommand = new RelayCommand(() =>
                     {
-                        leftRightMovement -= 2;
+                        leftRightMovement -= Drop;
                         CropImage(0);
                     },
                 () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
 
             MoveCroppedCapDownCommand = new RelayCommand(() =>
                     {
-                        upDownMovement -= 2;
+                        upDownMovement -= Drop;
                         CropImage(0);
                     },
                 () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
 
             MoveCroppedCapUpCommand = new RelayCommand(() =>
                     {
-                        upDownMovement += 2;
+                        upDownMovement += Drop;
                         CropImage(0);
                     },
                 () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
 
             StoopCroppedCapLeftCommand = new RelayCommand(() =>
                     {
-                        rotateAngle--;
+                        rotateAngle -= DropAngle;
                         CropImage(0);
                     },
                 () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
 
             StoopCroppedCapRightCommand = new RelayCommand(() =>
             {
-                rotateAngle++;
+                rotateAngle += DropAngle;
                 CropImage(0);
 
             }, () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
