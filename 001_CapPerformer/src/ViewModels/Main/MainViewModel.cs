@@ -73,8 +73,8 @@ namespace CapPerformer.ViewModels.Main
         private Image<Bgr, byte> _imageResizedAndReady;
         private CircleF[] houghCircles;
         private int houghCirclesIterator;
-        private const int Drop = 2;
-        private const double DropAngle = 1d;
+        private const int MoveStep = 2;
+        private const double RotateStep = 1d;
 
         public MainViewModel()
         {
@@ -164,41 +164,41 @@ namespace CapPerformer.ViewModels.Main
 
             MoveCroppedCapLeftCommand = new RelayCommand(() =>
                 {
-                    leftRightMovement += Drop;
+                    leftRightMovement += MoveStep;
                     CropImage(0);
                 }, () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
 
             MoveCroppedCapRightCommand = new RelayCommand(() =>
                     {
-                        leftRightMovement -= Drop;
+                        leftRightMovement -= MoveStep;
                         CropImage(0);
                     },
                 () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
 
             MoveCroppedCapDownCommand = new RelayCommand(() =>
                     {
-                        upDownMovement -= Drop;
+                        upDownMovement -= MoveStep;
                         CropImage(0);
                     },
                 () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
 
             MoveCroppedCapUpCommand = new RelayCommand(() =>
                     {
-                        upDownMovement += Drop;
+                        upDownMovement += MoveStep;
                         CropImage(0);
                     },
                 () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
 
             StoopCroppedCapLeftCommand = new RelayCommand(() =>
                     {
-                        rotateAngle -= DropAngle;
+                        rotateAngle -= RotateStep;
                         CropImage(0);
                     },
                 () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
 
             StoopCroppedCapRightCommand = new RelayCommand(() =>
             {
-                rotateAngle += DropAngle;
+                rotateAngle += RotateStep;
                 CropImage(0);
 
             }, () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());

@@ -72,8 +72,8 @@ namespace CapPerformer.ViewModels.MainWindow
         private CircleF[] houghCircles;
         private int houghCirclesIterator;
 
-        private const int Drop = 2;
-        private const double DropAngle = 1.0;
+        private const int MoveStep = 2;
+        private const double RotateStep = 1.0;
 
         #endregion
 
@@ -166,13 +166,13 @@ namespace CapPerformer.ViewModels.MainWindow
             LevelsCatalogsSelectionChangedCommand = new RelayCommandAsync<object>(LevelsCatalogsSelectionChanged);
             LoadFirstLevelCatalogsCommand = new RelayCommandAsync<object>(async o => await LoadCatalogsData(), o => IsMainCatalogLoaded);
 
-            MoveCroppedCapLeftCommand = new RelayCommand(() => { leftRightMovement += Drop; CropImage(0); }, () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
-            MoveCroppedCapRightCommand = new RelayCommand(() => { leftRightMovement -= Drop; CropImage(0); }, () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
-            MoveCroppedCapDownCommand = new RelayCommand(() => { upDownMovement -= Drop; CropImage(0); }, () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
-            MoveCroppedCapUpCommand = new RelayCommand(() => { upDownMovement += Drop; CropImage(0); }, () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
+            MoveCroppedCapLeftCommand = new RelayCommand(() => { leftRightMovement += MoveStep; CropImage(0); }, () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
+            MoveCroppedCapRightCommand = new RelayCommand(() => { leftRightMovement -= MoveStep; CropImage(0); }, () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
+            MoveCroppedCapDownCommand = new RelayCommand(() => { upDownMovement -= MoveStep; CropImage(0); }, () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
+            MoveCroppedCapUpCommand = new RelayCommand(() => { upDownMovement += MoveStep; CropImage(0); }, () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
 
-            StoopCroppedCapLeftCommand = new RelayCommand(() => { rotateAngle -= DropAngle; CropImage(0); }, () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
-            StoopCroppedCapRightCommand = new RelayCommand(() => { rotateAngle += DropAngle; CropImage(0); }, () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
+            StoopCroppedCapLeftCommand = new RelayCommand(() => { rotateAngle -= RotateStep; CropImage(0); }, () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
+            StoopCroppedCapRightCommand = new RelayCommand(() => { rotateAngle += RotateStep; CropImage(0); }, () => IsMainCatalogLoaded && houghCircles != null && houghCircles.Any());
         }
 
         #region Commands
