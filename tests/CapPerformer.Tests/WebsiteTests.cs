@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using CapPerformer.Services;
@@ -16,12 +17,14 @@ namespace CapPerformer.Tests
     {
         private readonly Website _website;
         private readonly ConnectWithWebsiteService _service;
+        private readonly int _port;
 
         public WebsiteTests()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            var address = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/";
+            _port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            var address = $"http://127.0.0.1:{_port}/";
             listener.Stop();
 
             _website = new Website(address, "collector", "secret");
@@ -57,6 +60,8 @@ namespace CapPerformer.Tests
             Assert.Equal(("Piwa/Polska", "napis na rancie"), (onWebsite.Path, onWebsite.Comment));
             Assert.Empty(left);
             Assert.Equal(("Start", "Kolor"), (_website.Catalogs.DisplayName, _website.Information.AdditionalAttribute1));
+            Assert.DoesNotContain(IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections(),
+                connection => connection.RemoteEndPoint.Port == _port && connection.State == TcpState.Established);
         }
 
         [Fact]

@@ -35,13 +35,13 @@ namespace CapPerformer.Services
 
         public async Task<bool> Authenticate(string username, string password)
         {
-            var client = new HttpClient();
+            using var client = new HttpClient();
 
             var user = new UserDto{ Username = username, Password = password };
 
             var content = new StringContent(JsonConvert.SerializeObject(user), Encoding.UTF8, "application/json");
 
-            var response = await client.PostAsync($"{WebsiteRoot}/{AuthenticateUrl}", content);
+            using var response = await client.PostAsync($"{WebsiteRoot}/{AuthenticateUrl}", content);
 
             if (response.IsSuccessStatusCode == false) return false;
 
@@ -54,20 +54,20 @@ namespace CapPerformer.Services
 
         public async Task<string> DeleteCap(CollectionCapDto cap)
         {
-            var client = GetClient();
+            using var client = GetClient();
 
             var content = new StringContent(JsonConvert.SerializeObject(cap), Encoding.UTF8, "application/json");
 
-            var response = await client.PostAsync($"{WebsiteRoot}/{DeleteCapUrl}", content);
+            using var response = await client.PostAsync($"{WebsiteRoot}/{DeleteCapUrl}", content);
 
             return await response.Content.ReadAsStringAsync();
         }
 
         public async Task<IEnumerable<CollectionCapDto>> GetAllCaps()
         {
-            var client = GetClient();
+            using var client = GetClient();
 
-            var response = await client.GetAsync($"{WebsiteRoot}/{CollectionGetAllCapsUrl}");
+            using var response = await client.GetAsync($"{WebsiteRoot}/{CollectionGetAllCapsUrl}");
 
             response.EnsureSuccessStatusCode();
 
@@ -76,22 +76,22 @@ namespace CapPerformer.Services
 
         public async Task<string> SendNewOrUpdatedCap(CollectionCapDto cap)
         {
-            var client = GetClient();
+            using var client = GetClient();
             
             var content = new StringContent(JsonConvert.SerializeObject(cap), Encoding.UTF8, "application/json");
 
-            var response = await client.PostAsync($"{WebsiteRoot}/{AddOrUpdateCapUrl}", content);
+            using var response = await client.PostAsync($"{WebsiteRoot}/{AddOrUpdateCapUrl}", content);
 
             return await response.Content.ReadAsStringAsync();
         }
 
         public async Task<string> UpdateCatalogsInformation(CollectionMenuEntryDto catalogsModel)
         {
-            var client = GetClient();
+            using var client = GetClient();
 
             var content = new StringContent(JsonConvert.SerializeObject(catalogsModel), Encoding.UTF8, "application/json");
 
-            var response = await client.PostAsync($"{WebsiteRoot}/{UpdateCatalogsUrl}", content);
+            using var response = await client.PostAsync($"{WebsiteRoot}/{UpdateCatalogsUrl}", content);
 
             return await response.Content.ReadAsStringAsync();
         }
@@ -103,11 +103,11 @@ namespace CapPerformer.Services
 
         public async Task<string> UpdateWebsiteInformation(WebsiteInformationDto websiteInformation)
         {
-            var client = GetClient();
+            using var client = GetClient();
 
             var content = new StringContent(JsonConvert.SerializeObject(websiteInformation), Encoding.UTF8, "application/json");
 
-            var response = await client.PostAsync($"{WebsiteRoot}/{UpdateWebsiteInformationUrl}", content);
+            using var response = await client.PostAsync($"{WebsiteRoot}/{UpdateWebsiteInformationUrl}", content);
 
             return await response.Content.ReadAsStringAsync();
         }
