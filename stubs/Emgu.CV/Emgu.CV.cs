@@ -87,7 +87,7 @@ namespace Emgu.CV
     }
 
     /// <summary>A BGR image; as in Emgu, the region of interest (ROI) is what its operations read and write.</summary>
-    public class Image<TColor, TDepth> where TColor : struct where TDepth : new()
+    public class Image<TColor, TDepth> : IDisposable where TColor : struct where TDepth : new()
     {
         private readonly Cv.Mat _mat;
         private Rectangle _roi;
@@ -161,6 +161,8 @@ namespace Emgu.CV
             Cv.Cv2.ImEncode(".jpg", Region, out var data, new Cv.ImageEncodingParam(Cv.ImwriteFlags.JpegQuality, quality));
             return data;
         }
+
+        public void Dispose() => _mat.Dispose();
 
         private static Cv.Scalar ToScalar(TColor color) => ((Bgr)(object)color).Scalar;
     }

@@ -10,11 +10,6 @@ namespace GalaSoft.MvvmLight.CommandWpf
         private readonly Action _execute;
         private readonly Func<bool> _canExecute;
 
-        public RelayCommand(Action execute, bool keepTargetAlive)
-            : this(execute, null, keepTargetAlive)
-        {
-        }
-
         public RelayCommand(Action execute, Func<bool> canExecute = null, bool keepTargetAlive = false)
         {
             _execute = execute ?? throw new ArgumentNullException(nameof(execute));

@@ -13,6 +13,7 @@ namespace CapPerformer.ViewModels.Main
             if (isFirstTimeOpen)
             {
                 HamburgerMenuControl.IsPaneOpen = true;
+                isFirstTimeOpen = false;
             }
         }
 

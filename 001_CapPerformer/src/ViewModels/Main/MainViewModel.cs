@@ -160,7 +160,7 @@ namespace CapPerformer.ViewModels.Main
             LevelsCatalogsSelectionChangedCommand = new AsyncCommand<CatalogModel>(LevelsCatalogsSelectionChanged);
             LoadFirstLevelCatalogsCommand = new AsyncCommand(LoadFirstLevelCatalogs, (_) => IsMainCatalogLoaded);
 
-            SortCapsInFolderCommand = new RelayCommand(SortCapsInCurrentFolder, !IsSorting);
+            SortCapsInFolderCommand = new RelayCommand(SortCapsInCurrentFolder, () => !IsSorting);
 
             MoveCroppedCapLeftCommand = new RelayCommand(() =>
                 {
@@ -301,6 +301,7 @@ namespace CapPerformer.ViewModels.Main
                 {
                     if (value != null)
                     {
+                        SelectedCatalogs[CurrentLevel].PropertyChanged -= CatalogModelPropertyChanged;
                         SelectedCatalogs[CurrentLevel].PropertyChanged += CatalogModelPropertyChanged;
                         SelectedCatalogs[CurrentLevel].CapsInFolder.Replace(
                                 SelectedCatalogs[CurrentLevel].CapsInFolder.First(x => x.ControlSum == value.ControlSum), value);
@@ -522,7 +523,7 @@ namespace CapPerformer.ViewModels.Main
                     }
                 }
                 catch (OperationCanceledException) { throw; }
-                catch (Exception) { }
+                catch (Exception e) { Logger.Error($"{Resources.ErrorWhileLoadingPhotosFromCatalog} {file}", e); }
             }
 
             bool continueDequeue = true;
@@ -610,6 +611,7 @@ namespace CapPerformer.ViewModels.Main
                 IsSelected = false
             };
 
+            SelectedCatalogs[CurrentLevel].PropertyChanged -= CatalogModelPropertyChanged;
             SelectedCatalogs[CurrentLevel].PropertyChanged += CatalogModelPropertyChanged;
             SelectedCatalogs[CurrentLevel].NumberInFolder++;
 
@@ -653,9 +655,12 @@ namespace CapPerformer.ViewModels.Main
                 int x = (int)houghCircles[houghCirclesIterator].Center.X - radius + leftRightMovement + 400;
                 int y = (int)houghCircles[houghCirclesIterator].Center.Y - radius + upDownMovement + 400;
                 imgToSave.ROI = new Rectangle(x - 200, y - 200, (radius * 2) + 400, (radius * 2) + 400);
+                var previous = ImageResizedAndReady;
                 ImageResizedAndReady = imgToSave.Rotate(rotateAngle, new Bgr(190, 190, 190), true);
+                previous?.Dispose();
                 ImageResizedAndReady.ROI = new Rectangle(200, 200, (radius * 2), (radius * 2));
-                ImageResizedAndReady = ImageResizedAndReady.Resize(size, size, Inter.Linear);
+                using (var rotated = ImageResizedAndReady)
+                    ImageResizedAndReady = rotated.Resize(size, size, Inter.Linear);
             }
         }
 
@@ -748,7 +753,8 @@ namespace CapPerformer.ViewModels.Main
             imgToSave = new Image<Bgr, byte>(imgOriginal.Width + 800, imgOriginal.Height + 800);
             imgToSave.SetValue(new Bgr(190, 190 , 190));
             imgToSave.ROI = new Rectangle(400, 400, imgOriginal.Width, imgOriginal.Height);
-            imgOriginal.ToImage<Bgr, byte>().CopyTo(imgToSave);
+            using (var original = imgOriginal.ToImage<Bgr, byte>())
+                original.CopyTo(imgToSave);
             imgToSave.ROI = new Rectangle(0, 0, imgOriginal.Width + 800, imgOriginal.Height + 800);
 
             foreach (var circle in houghCircles)
@@ -797,7 +803,11 @@ namespace CapPerformer.ViewModels.Main
                         return;
                     }
                     SaveImage(Path.Combine(Path.GetDirectoryName(dlg.FileName), Path.GetFileNameWithoutExtension(dlg.FileName)), Path.GetExtension(dlg.FileName));
-                    AddToViewListWithImages(dlg.FileName);
+                    var catalog = IsMainCatalogLoaded ? SelectedCatalogs[CurrentLevel] : null;
+                    if (catalog != null && string.Equals(Path.GetFullPath(dlg.FileName), Path.GetFullPath(Path.Combine(Settings.Default.default_folder_with_collection, catalog.DirRelativePath, Path.GetFileName(dlg.FileName))), StringComparison.OrdinalIgnoreCase))
+                        AddToViewListWithImages(dlg.FileName);
+                    else
+                        StatusInfoViewModel.Ok(Resources.SuccessfullySavedImage, 5000);
                 }
                 else
                 {
@@ -927,6 +937,7 @@ namespace CapPerformer.ViewModels.Main
             CatalogsInRightList.Sort();
 
             SelectedCatalogs[CurrentLevel] = catalog;
+            SelectedCatalogs[CurrentLevel].PropertyChanged -= CatalogModelPropertyChanged;
             SelectedCatalogs[CurrentLevel].PropertyChanged += CatalogModelPropertyChanged;
         }
 
@@ -971,6 +982,7 @@ namespace CapPerformer.ViewModels.Main
 
         public void RenameCap(string oldValue, string newValue)
         {
+            SelectedCatalogs[CurrentLevel].PropertyChanged -= CatalogModelPropertyChanged;
             SelectedCatalogs[CurrentLevel].PropertyChanged += CatalogModelPropertyChanged;
             ImageModel imageModelToSave = SelectedCatalogs[CurrentLevel].CapsInFolder.ToList().Find(x => x.Name == oldValue);
             if (imageModelToSave != null)

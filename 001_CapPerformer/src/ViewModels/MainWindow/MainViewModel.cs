@@ -237,6 +237,7 @@ namespace CapPerformer.ViewModels.MainWindow
 
                 if (value == null) return;
 
+                SelectedCatalogs[CurrentLevel].PropertyChanged -= CatalogModelPropertyChanged;
                 SelectedCatalogs[CurrentLevel].PropertyChanged += CatalogModelPropertyChanged;
 
                 SelectedCatalogs[CurrentLevel].CapsInFolder.Replace(
@@ -311,7 +312,7 @@ namespace CapPerformer.ViewModels.MainWindow
             {
                 if (!Set(() => RadiusOfCapturedImage, ref _radiusOfCapturedImage, value)) return;
                 Settings.Default.radius_of_captured_image = value;
-                Task.Run(async () => await FindCapsOnLoadedScan());
+                _ = FindCapsOnLoadedScan();
             }
         }
 
@@ -523,6 +524,7 @@ namespace CapPerformer.ViewModels.MainWindow
             var fi = new FileInfo(fullPath);
             imageModel.Size = double.Parse(fi.Length.ToString());
 
+            SelectedCatalogs[CurrentLevel].PropertyChanged -= CatalogModelPropertyChanged;
             SelectedCatalogs[CurrentLevel].PropertyChanged += CatalogModelPropertyChanged;
             SelectedCatalogs[CurrentLevel].NumberInFolder++;
 
@@ -581,11 +583,14 @@ namespace CapPerformer.ViewModels.MainWindow
 
             imgToSave.ROI = new Rectangle(xOffset - 200, yOffset - 200, radius * 2 + 400, radius * 2 + 400);
 
+            var previous = imgResizedAndReady;
             imgResizedAndReady = imgToSave.Rotate(rotateAngle, new Bgr(190, 190, 190), true);
+            previous?.Dispose();
 
             imgResizedAndReady.ROI = new Rectangle(200, 200, radius * 2, radius * 2);
 
-            imgResizedAndReady = imgResizedAndReady.Resize(sizeOfReadyImage, sizeOfReadyImage, Inter.Linear);
+            using (var rotated = imgResizedAndReady)
+                imgResizedAndReady = rotated.Resize(sizeOfReadyImage, sizeOfReadyImage, Inter.Linear);
 
             await Context.UpdateImageOfCroppedCap(imgResizedAndReady.Copy());
         }
@@ -595,13 +600,13 @@ namespace CapPerformer.ViewModels.MainWindow
             switch (extension)
             {
                 case ".bmp":
-                    imgResizedAndReady.ToBitmap().Save(fullPath + ".bmp", System.Drawing.Imaging.ImageFormat.Bmp);
+                    using (var bitmap = imgResizedAndReady.ToBitmap()) bitmap.Save(fullPath + ".bmp", System.Drawing.Imaging.ImageFormat.Bmp);
                     break;
                 case ".png":
-                    imgResizedAndReady.ToBitmap().Save(fullPath + ".png", System.Drawing.Imaging.ImageFormat.Png);
+                    using (var bitmap = imgResizedAndReady.ToBitmap()) bitmap.Save(fullPath + ".png", System.Drawing.Imaging.ImageFormat.Png);
                     break;
                 default:
-                    imgResizedAndReady.ToBitmap().Save(fullPath + ".jpg", System.Drawing.Imaging.ImageFormat.Jpeg);
+                    using (var bitmap = imgResizedAndReady.ToBitmap()) bitmap.Save(fullPath + ".jpg", System.Drawing.Imaging.ImageFormat.Jpeg);
                     break;
             }
 
@@ -664,9 +669,9 @@ namespace CapPerformer.ViewModels.MainWindow
             if (imgOriginal == null)
                 return;
 
-            Mat gray = new Mat(imgOriginal.Size, DepthType.Cv8U, 1);
-            Mat blur = new Mat(imgOriginal.Size, DepthType.Cv8U, 1);
-            Mat edges = new Mat(imgOriginal.Size, DepthType.Cv8U, 1);
+            using Mat gray = new Mat(imgOriginal.Size, DepthType.Cv8U, 1);
+            using Mat blur = new Mat(imgOriginal.Size, DepthType.Cv8U, 1);
+            using Mat edges = new Mat(imgOriginal.Size, DepthType.Cv8U, 1);
 
             CvInvoke.CvtColor(imgOriginal, gray, ColorConversion.Bgr2Gray);
             CvInvoke.GaussianBlur(gray, blur, new System.Drawing.Size(5, 5), 0.1, 0);
@@ -680,7 +685,8 @@ namespace CapPerformer.ViewModels.MainWindow
             imgToSave = new Image<Bgr, byte>(imgOriginal.Width + 800, imgOriginal.Height + 800);
             imgToSave.SetValue(new Bgr(190, 190, 190));
             imgToSave.ROI = new Rectangle(400, 400, imgOriginal.Width, imgOriginal.Height);
-            imgOriginal.ToImage<Bgr, byte>().CopyTo(imgToSave);
+            using (var original = imgOriginal.ToImage<Bgr, byte>())
+                original.CopyTo(imgToSave);
             imgToSave.ROI = new Rectangle(0, 0, imgOriginal.Width + 800, imgOriginal.Height + 800);
 
             foreach (CircleF circle in houghCircles)
@@ -727,7 +733,11 @@ namespace CapPerformer.ViewModels.MainWindow
                     }
 
                     SaveImage(Path.Combine(Path.GetDirectoryName(dlg.FileName), Path.GetFileNameWithoutExtension(dlg.FileName)), Path.GetExtension(dlg.FileName));
-                    AddToViewListWithImages(dlg.FileName);
+                    var catalog = IsMainCatalogLoaded ? SelectedCatalogs[CurrentLevel] : null;
+                    if (catalog != null && string.Equals(Path.GetFullPath(dlg.FileName), Path.GetFullPath(Path.Combine(Settings.Default.default_folder_with_collection, catalog.DirRelativePath, Path.GetFileName(dlg.FileName))), StringComparison.OrdinalIgnoreCase))
+                        AddToViewListWithImages(dlg.FileName);
+                    else
+                        StatusInfoViewModel.SetNewMessage(Resources.SuccessfullySavedImage, new StatusLevelOk(), 5000);
                 }
                 else
                     StatusInfoViewModel.SetNewMessage(Resources.PhotoWasNotSaved, new StatusLevelNormal(), 5000);
@@ -870,6 +880,7 @@ namespace CapPerformer.ViewModels.MainWindow
             CatalogsInRightList.Sort();
 
             SelectedCatalogs[CurrentLevel] = newCatalog;
+            SelectedCatalogs[CurrentLevel].PropertyChanged -= CatalogModelPropertyChanged;
             SelectedCatalogs[CurrentLevel].PropertyChanged += CatalogModelPropertyChanged;
         }
 
@@ -913,6 +924,7 @@ namespace CapPerformer.ViewModels.MainWindow
 
         public void RenameCap(string oldValue, string newValue)
         {
+            SelectedCatalogs[CurrentLevel].PropertyChanged -= CatalogModelPropertyChanged;
             SelectedCatalogs[CurrentLevel].PropertyChanged += CatalogModelPropertyChanged;
 
             var imageModel = SelectedCatalogs[CurrentLevel].CapsInFolder.ToList().Find(x => x.Name == oldValue);

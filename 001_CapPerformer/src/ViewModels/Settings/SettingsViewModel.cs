@@ -292,6 +292,7 @@ namespace CapPerformer.ViewModels.Settings
             if (eventArgs.NewValue != null) // If new catalog added to the collection, not removed
             {
                 LastSelected = SelectedCatalogs[index];
+                LastSelected.PropertyChanged -= CatalogModelPropertyChanged;
                 LastSelected.PropertyChanged += CatalogModelPropertyChanged;
                 if (index + 1 < LevelsCatalogs.Count) // a catalog on the last level has no next level to show
                     RefreshLevel(index + 1);

@@ -23,7 +23,7 @@ namespace CapPerformer
             dynamic activeXInstance = WebBrowser.GetType().InvokeMember("ActiveXInstance", System.Reflection.BindingFlags.GetProperty | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, WebBrowser, new object[] { });
             activeXInstance.Silent = true;
 
-            string url = "http://lid-archive.example/phplib/search.php?query=" + query;
+            string url = "http://lid-archive.example/phplib/search.php?query=" + System.Uri.EscapeDataString(query);
             WebBrowser.Navigate(url, string.Empty, null, "Content-Type: application/x-www-form-urlencoded");
         }
 
